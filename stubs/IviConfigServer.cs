@@ -352,13 +352,7 @@ namespace Ivi.ConfigServer.Interop
                 throw new InvalidDataException(path + " is not an IVI Configuration Store");
             Clear();
             foreach (XElement e in store.Elements("PublishedAPI"))
-                PublishedAPIs.Add(new IviPublishedAPIClass
-                {
-                    Name = (string)e.Attribute("Name"),
-                    Type = (string)e.Attribute("Type"),
-                    MajorVersion = (int)e.Attribute("MajorVersion"),
-                    MinorVersion = (int)e.Attribute("MinorVersion")
-                });
+                PublishedAPIs.Add(ReadApi(e));
             foreach (XElement e in store.Elements("SoftwareModule"))
             {
                 IviSoftwareModuleClass m = new IviSoftwareModuleClass
@@ -369,9 +363,8 @@ namespace Ivi.ConfigServer.Interop
                     ModulePath = (string)e.Attribute("ModulePath"),
                     SupportedInstrumentModels = (string)e.Attribute("SupportedInstrumentModels")
                 };
-                foreach (XElement a in e.Elements("PublishedAPI"))
-                    m.PublishedAPIs.Add(PublishedAPIs[(string)a.Attribute("Name"), (int)a.Attribute("MajorVersion"),
-                        (int)a.Attribute("MinorVersion"), (string)a.Attribute("Type")]);
+                foreach (IviPublishedAPIClass a in e.Elements("PublishedAPI").Select(ReadApi))
+                    m.PublishedAPIs.Add(PublishedAPIs[a.Name, a.MajorVersion, a.MinorVersion, a.Type]);
                 foreach (XElement p in e.Elements("PhysicalName"))
                 {
                     IviPhysicalNameClass name = new IviPhysicalNameClass
@@ -418,6 +411,17 @@ namespace Ivi.ConfigServer.Interop
         {
             return new XElement("PublishedAPI", Attr("Name", api.Name), Attr("Type", api.Type),
                 Attr("MajorVersion", api.MajorVersion), Attr("MinorVersion", api.MinorVersion));
+        }
+
+        private static IviPublishedAPIClass ReadApi(XElement e)
+        {
+            return new IviPublishedAPIClass
+            {
+                Name = (string)e.Attribute("Name"),
+                Type = (string)e.Attribute("Type"),
+                MajorVersion = (int)e.Attribute("MajorVersion"),
+                MinorVersion = (int)e.Attribute("MinorVersion")
+            };
         }
 
         /// <summary>
