@@ -212,21 +212,21 @@ namespace Agilent.API.N6030A.IviConfigStore
             m_log.Add("Serial Number");
             foreach (N6030AResource r in m_arbList)
             {
-                string nm = null;
+                string serialNumber = null;
                 try
                 {
-                    N6030ASession nn = r.CreateSession();
-                    nn.Open();
-                    nm = nn.Flash.UtilityArea.Name;
-                    nn.Close();
+                    N6030ASession session = r.CreateSession();
+                    session.Open();
+                    serialNumber = session.Flash.UtilityArea.Name;
+                    session.Close();
                 }
                 catch
                 {
-                    nm = "UNKNOWN";
+                    serialNumber = "UNKNOWN";
                 }
                 finally
                 {
-                    m_log.Add(nm);
+                    m_log.Add(serialNumber);
                 }
             }
             m_log.Add("------------------------------");
