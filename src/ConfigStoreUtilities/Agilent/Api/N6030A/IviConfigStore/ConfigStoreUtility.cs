@@ -266,8 +266,7 @@ namespace Agilent.API.N6030A.IviConfigStore
                 try
                 {
                     Ivi.ConfigServer.Interop.IviSoftwareModule softwareModule
-                        = this.m_cs.SoftwareModules[m_prefix] as
-                        Ivi.ConfigServer.Interop.IviSoftwareModule;
+                        = this.m_cs.SoftwareModules[m_prefix];
                     return true;
                 }
                 catch
@@ -545,8 +544,7 @@ namespace Agilent.API.N6030A.IviConfigStore
             try
             {
                 softwareModule =
-                    this.m_cs.SoftwareModules[m_prefix] as
-                    Ivi.ConfigServer.Interop.IviSoftwareModule;
+                    this.m_cs.SoftwareModules[m_prefix];
             }
             catch (Exception E)
             {
@@ -597,8 +595,7 @@ namespace Agilent.API.N6030A.IviConfigStore
             try
             {
                 softwareModule =
-                    this.m_cs.SoftwareModules[m_prefix] as
-                    Ivi.ConfigServer.Interop.IviSoftwareModule;
+                    this.m_cs.SoftwareModules[m_prefix];
             }
             catch (Exception E)
             {
@@ -748,12 +745,9 @@ namespace Agilent.API.N6030A.IviConfigStore
                 {
                     Ivi.ConfigServer.Interop.IviDriverSession
                         driverSession =
-                        this.m_cs.DriverSessions[session_name] as
-                        Ivi.ConfigServer.Interop.IviDriverSession;
+                        this.m_cs.DriverSessions[session_name];
 
-                    ln.Session =
-                        driverSession as
-                        Ivi.ConfigServer.Interop.IviSession;
+                    ln.Session = driverSession;
 
                     this.m_cs.LogicalNames.Add(ln);
                     m_log.Add("Name: " + ln.Name +
